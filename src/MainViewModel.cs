@@ -1299,5 +1299,34 @@ namespace BrileTix
             RefreshThickness(true, 0);
             CountSelected = 0;
         }
+
+        /// <summary>
+        /// Analyses the net as it is now: the arcs with both ends set give the multiplicities by
+        /// the index of their place and transition, parallel arcs adding up.
+        /// </summary>
+        public Results GetResults()
+        {
+            ushort[,] pt = new ushort[Places.Count, Transitions.Count];
+            ushort[,] tp = new ushort[Places.Count, Transitions.Count];
+            ushort[,] inhibitors = new ushort[Places.Count, Transitions.Count];
+            foreach (Connector c in Connectors.Where(x => x.Start != null && x.End != null))
+            {
+                if (c.Start is Place p && c.End is Transition t)
+                {
+                    if (c.Inhibitor)
+                        inhibitors[Places.IndexOf(p), Transitions.IndexOf(t)] += c.Multi;
+                    else
+                        pt[Places.IndexOf(p), Transitions.IndexOf(t)] += c.Multi;
+                }
+                else if (c.Start is Transition st && c.End is Place ep)
+                {
+                    tp[Places.IndexOf(ep), Transitions.IndexOf(st)] += c.Multi;
+                }
+            }
+            return new Results(pt, tp, inhibitors,
+                Places.Select(x => x.InitTokens).ToArray(),
+                UsingCapacity ? Places.Select(x => x.Capacity).ToArray() : null,
+                Transitions.Select(x => x.Lambda).ToArray());
+        }
     }
 }
