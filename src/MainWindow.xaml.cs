@@ -22,6 +22,10 @@ namespace BrileTix {
 			new DataContractSerializer(typeof(MainViewModel), null, int.MaxValue, false, true, null);
 
 		private MainViewModel vm => DataContext as MainViewModel;
+		private bool dragging;
+		private Point lastPosition;
+		private MidPoint draggedVertex;
+		private Connector draggedConnector;
 
 		public MainWindow() {
 			InitializeComponent();
@@ -192,13 +196,204 @@ namespace BrileTix {
 			}
 		}
 
+		/// <summary>
+		/// TxtL and every pending place and transition follow the cursor, in canvas units.
+		/// </summary>
+		private void FollowMouse(Point position) {
+			vm.TxtL = position;
+			foreach (Node n in vm.Places.Where(x => x.IsNew).Cast<Node>().Concat(vm.Transitions.Where(x => x.IsNew))) {
+				n.Location = position;
+				if (vm.Snapping) {
+					n.Resnap(vm.SnappingDelta);
+				}
+				foreach (Connector c in vm.Connectors.Where(x => x.Start == n || x.End == n)) {
+					c.RefreshPoints();
+				}
+			}
+		}
+
 		private void Area_MouseMove(object sender, MouseEventArgs e) {
+			Point position = e.GetPosition(area);
+			FollowMouse(position);
+			if (draggedVertex != null) {
+				draggedVertex.Location = position;
+				CentreHandles(draggedConnector, draggedConnector.MidPoints.IndexOf(draggedVertex));
+				vm.Saved = false;
+			}
+			else if (dragging) {
+				Vector delta = position - lastPosition;
+				lastPosition = position;
+				foreach (Node n in SelectedNodes()) {
+					n.Location += delta;
+				}
+				foreach (Connector c in vm.Connectors) {
+					foreach (MidPoint m in c.MidPoints.Where(x => x.ItemSelected && !x.IsNew)) {
+						m.Location += delta;
+					}
+					c.RefreshPoints();
+				}
+				vm.Saved = false;
+			}
 		}
 
 		private void Area_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
+			Point position = e.GetPosition(area);
+			FollowMouse(position);
+			object clicked = (e.OriginalSource as FrameworkElement)?.DataContext;
+			Node node = clicked as Node;
+			Connector pending = vm.Connectors.FirstOrDefault(x => x.IsNew);
+			if (clicked is MidPoint midPoint) {
+				PressMidPoint(midPoint);
+			}
+			else if (!(clicked is DiagramObject obj) || obj.IsNew) {
+				ClickOnEmptyCanvas(pending);
+			}
+			else if (node != null && vm.AutoComplete && pending != null && pending.Start == null) {
+				// AutoComplete's second branch adds the new node of the other kind.
+				pending.Start = node;
+				vm.AutoComplete = true;
+			}
+			else if (node != null && vm.CreatingNewConnector && pending != null) {
+				if (pending.Start == null) {
+					pending.Start = node;
+					vm.SelectedObject = pending;
+				}
+				else if (pending.Start.GetType() != node.GetType()) {
+					pending.End = node;
+					pending.IsNew = false;
+					pending.RefreshPoints();
+					vm.Saved = false;
+					vm.CreateNewConnector();
+				}
+			}
+			else {
+				Select(obj);
+				if (node != null && node.ItemSelected) {
+					dragging = true;
+					lastPosition = position;
+					area.CaptureMouse();
+				}
+			}
+			FollowMouse(position);
+		}
+
+		private void ClickOnEmptyCanvas(Connector pending) {
+			if (vm.AutoComplete && pending != null && pending.End != null && pending.End.IsNew) {
+				// The chain goes on from the node just placed.
+				Node placed = pending.End;
+				pending.IsNew = false;
+				placed.IsNew = false;
+				pending.RefreshPoints();
+				vm.Saved = false;
+				if (placed is Place) {
+					vm.CreatingNewPlace = false;
+				}
+				else {
+					vm.CreatingNewTransition = false;
+				}
+				vm.DiselectAll();
+				placed.ItemSelected = true;
+				vm.CountSelected = 1;
+				vm.SelectedObject = placed;
+				vm.AutoComplete = true;
+			}
+			else if (vm.CreatingNewPlace) {
+				foreach (Place p in vm.Places.Where(x => x.IsNew)) {
+					p.IsNew = false;
+				}
+				vm.Saved = false;
+				vm.CreateNewPlace();
+			}
+			else if (vm.CreatingNewTransition) {
+				foreach (Transition t in vm.Transitions.Where(x => x.IsNew)) {
+					t.IsNew = false;
+				}
+				vm.Saved = false;
+				vm.CreateNewTransition();
+			}
+			else {
+				vm.DiselectAll();
+			}
+		}
+
+		/// <summary>
+		/// Without Ctrl, a click on an object not yet selected selects it alone; on one already
+		/// selected the selection stays, so that a group can be dragged. With Ctrl, the object is
+		/// added to or taken from the selection.
+		/// </summary>
+		private void Select(DiagramObject obj) {
+			if ((Keyboard.Modifiers & ModifierKeys.Control) != 0) {
+				obj.ItemSelected = !obj.ItemSelected;
+				List<DiagramObject> selected = vm.Places.Where(x => x.ItemSelected).Cast<DiagramObject>()
+					.Concat(vm.Transitions.Where(x => x.ItemSelected)).Concat(vm.Connectors.Where(x => x.ItemSelected)).ToList();
+				vm.CountSelected = (ushort)selected.Count;
+				if (selected.Count > 1) {
+					vm.EditSelectedObjects();
+				}
+				else if (selected.Count == 1) {
+					vm.SelectedObject = selected[0];
+				}
+			}
+			else if (!obj.ItemSelected) {
+				vm.DiselectAll();
+				obj.ItemSelected = true;
+				vm.CountSelected = 1;
+				vm.SelectedObject = obj;
+			}
+		}
+
+		private IEnumerable<Node> SelectedNodes() {
+			return vm.Places.Where(x => x.ItemSelected && !x.IsNew).Cast<Node>()
+				.Concat(vm.Transitions.Where(x => x.ItemSelected && !x.IsNew));
+		}
+
+		/// <summary>
+		/// Handles (IsNew) and vertices alternate, handles at the even indexes. Pressing a handle
+		/// makes it a vertex, with a new handle on each side; pressing a vertex starts dragging it.
+		/// </summary>
+		private void PressMidPoint(MidPoint midPoint) {
+			Connector c = vm.Connectors.First(x => x.MidPoints.Contains(midPoint));
+			int i = c.MidPoints.IndexOf(midPoint);
+			if (midPoint.IsNew) {
+				midPoint.IsNew = false;
+				c.MidPoints.Insert(i + 1, new MidPoint { IsNew = true });
+				c.MidPoints.Insert(i, new MidPoint { IsNew = true });
+				i++;
+				vm.Saved = false;
+			}
+			CentreHandles(c, i);
+			draggedVertex = midPoint;
+			draggedConnector = c;
+			area.CaptureMouse();
+		}
+
+		/// <summary>
+		/// Puts the handles beside vertex i at the middles of their legs; RefreshPoints places the
+		/// first and the last handle itself.
+		/// </summary>
+		private static void CentreHandles(Connector c, int i) {
+			foreach (int h in new[] { i - 1, i + 1 }) {
+				if (h > 0 && h < c.MidPoints.Count - 1) {
+					Point a = c.MidPoints[h - 1].Location;
+					Point b = c.MidPoints[h + 1].Location;
+					c.MidPoints[h].Location = new Point((a.X + b.X) / 2, (a.Y + b.Y) / 2);
+				}
+			}
+			c.RefreshPoints();
 		}
 
 		private void Area_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) {
+			if (dragging && vm.Snapping) {
+				foreach (Node n in SelectedNodes()) {
+					n.Resnap(vm.SnappingDelta);
+				}
+				foreach (Connector c in vm.Connectors) {
+					c.RefreshPoints();
+				}
+			}
+			dragging = false;
+			draggedVertex = null;
+			area.ReleaseMouseCapture();
 		}
 	}
 
