@@ -251,6 +251,7 @@ namespace BrileTix {
 			else if (node != null && vm.AutoComplete && pending != null && pending.Start == null) {
 				// AutoComplete's second branch adds the new node of the other kind.
 				pending.Start = node;
+				vm.SelectedObject = pending;
 				vm.AutoComplete = true;
 			}
 			else if (node != null && vm.CreatingNewConnector && pending != null) {
