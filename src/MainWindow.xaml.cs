@@ -201,7 +201,7 @@ namespace BrileTix {
 		/// </summary>
 		private void FollowMouse(Point position) {
 			vm.TxtL = position;
-			foreach (Node n in vm.Places.Where(x => x.IsNew).Cast<Node>().Concat(vm.Transitions.Where(x => x.IsNew))) {
+			foreach (Node n in PendingNodes()) {
 				n.Location = position;
 				if (vm.Snapping) {
 					n.Resnap(vm.SnappingDelta);
@@ -298,19 +298,17 @@ namespace BrileTix {
 				vm.SelectedObject = placed;
 				vm.AutoComplete = true;
 			}
-			else if (vm.CreatingNewPlace) {
-				foreach (Place p in vm.Places.Where(x => x.IsNew)) {
-					p.IsNew = false;
+			else if (vm.CreatingNewPlace || vm.CreatingNewTransition) {
+				foreach (Node n in PendingNodes().ToList()) {
+					n.IsNew = false;
 				}
 				vm.Saved = false;
-				vm.CreateNewPlace();
-			}
-			else if (vm.CreatingNewTransition) {
-				foreach (Transition t in vm.Transitions.Where(x => x.IsNew)) {
-					t.IsNew = false;
+				if (vm.CreatingNewPlace) {
+					vm.CreateNewPlace();
 				}
-				vm.Saved = false;
-				vm.CreateNewTransition();
+				else {
+					vm.CreateNewTransition();
+				}
 			}
 			else {
 				vm.DiselectAll();
@@ -341,6 +339,10 @@ namespace BrileTix {
 				vm.CountSelected = 1;
 				vm.SelectedObject = obj;
 			}
+		}
+
+		private IEnumerable<Node> PendingNodes() {
+			return vm.Places.Where(x => x.IsNew).Cast<Node>().Concat(vm.Transitions.Where(x => x.IsNew));
 		}
 
 		private IEnumerable<Node> SelectedNodes() {
