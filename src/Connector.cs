@@ -377,7 +377,7 @@ namespace BrileTix
                 if (DeltaHead > (pcol[0] - NextMid).Length)
                 {
                     Vector yearDiff = pcol[0] - NextMid;
-                    lENGTH = yearDiff.Length;
+                    lENGTH = yearDiff.Length / 2.0;
                 }
                 if (NextMid.X < pcol[0].X)
                 {

@@ -1223,15 +1223,16 @@ namespace BrileTix
 
         /// <summary>
         /// Maps each connector's Multi linearly onto a path thickness between 1 and 15, tracking
-        /// the largest Multi in _maxMulti. With Reset set and the new value below the cached
+        /// the largest Multi in _maxMulti. With Reset set and the new value not above the cached
         /// maximum, the maximum is recomputed from all connectors, because the old top connector
-        /// may have been lowered or deleted; otherwise the cache only grows.
+        /// may have been lowered or deleted, or Multi changed while the cache was not kept;
+        /// otherwise the cache only grows.
         /// </summary>
         private void RefreshThickness(bool Reset, ushort value)
         {
             const double minT = 1;
             const double maxT = 15;
-            if (Reset && value < _maxMulti)
+            if (Reset && value <= _maxMulti)
             {
                 _maxMulti = 0;
                 foreach (Connector c in Connectors)

@@ -296,20 +296,25 @@ namespace BrileTix {
 								currentMark.Add(mark);
 							}
 						}
-						// Rows are matched by position, not by key, so a later cycle's first key
-						// lands in row 0 whatever that row's header says.
+						// Rows are matched by key, and a row that an earlier cycle skipped gets a
+						// blank there, so Data[cycle] stays under its column.
 						for (int i = 0; i < array.Count; i++) {
-							if (items.Count <= i) {
+							DataForDataGrid row = items.FirstOrDefault(x => x.RowHeader == array.ElementAt(i).Key);
+							if (row == null) {
 								DataForDataGrid da = new DataForDataGrid();
 								da.RowHeader = array.ElementAt(i).Key;
 								for (int j = 0; j < cycle; j++) {
 									da.Data.Add("");
 								}
 								items.Add(da);
+								row = da;
 							}
-							items[i].Data.Add(Math.Round(array.ElementAt(i).Value, 8).ToString());
+							while (row.Data.Count < cycle) {
+								row.Data.Add("");
+							}
+							row.Data.Add(Math.Round(array.ElementAt(i).Value, 8).ToString());
 							if (numR == 1) {
-								items[i].Data.Add(Math.Round((array.ElementAt(i).Value * 100), 2).ToString() + "%");
+								row.Data.Add(Math.Round((array.ElementAt(i).Value * 100), 2).ToString() + "%");
 							}
 						}
 					}
@@ -409,13 +414,15 @@ namespace BrileTix {
 							placeSelectedCount++;
 						}
 					}
-					// u collects p·log2 p, so the entropy is -u. A probability of 0 gives 0·(-∞) =
-					// NaN and carries into the result.
+					// u collects p·log2 p, so the entropy is -u. A probability of 0 adds nothing,
+					// as 0·log2 0 is taken as 0.
 					double u = 0.0;
 					if (placeSelectedCount == 0 || placeSelectedCount == places.Count) {
 						foreach (double pi in arrayR[cycle]) {
 							double p = pi;
-							u += p * Math.Log(p, 2);
+							if (p > 0) {
+								u += p * Math.Log(p, 2);
+							}
 						}
 					}
 					else {
@@ -435,7 +442,9 @@ namespace BrileTix {
 							}
 						}
 						foreach (KeyValuePair<string, double> pi in array) {
-							u += pi.Value * Math.Log(pi.Value, 2);
+							if (pi.Value > 0) {
+								u += pi.Value * Math.Log(pi.Value, 2);
+							}
 						}
 					}
 					if (cycle == 0) {
@@ -492,7 +501,9 @@ namespace BrileTix {
 						if (placeSelectedCount == 0 || places[i].ItemSelected) {
 							// ni is normalised before the entropy so the place shares add up to 1.
 							ni[i] /= sum;
-							f += Math.Log(ni[i], 2) * ni[i];
+							if (ni[i] > 0) {
+								f += Math.Log(ni[i], 2) * ni[i];
+							}
 						}
 					}
 					// With no places selected every place took part, so the place count is used
@@ -535,8 +546,7 @@ namespace BrileTix {
 						placeS[i].ActTokens = UInt32.MaxValue;
 					}
 					else {
-						// Token counts are parsed as UInt16, so any value above 65535 throws here.
-						placeS[i].ActTokens = Convert.ToUInt16(item.Data[i]);
+						placeS[i].ActTokens = Convert.ToUInt32(item.Data[i]);
 					}
 				}
 			}
