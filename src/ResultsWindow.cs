@@ -296,16 +296,13 @@ namespace BrileTix {
 								currentMark.Add(mark);
 							}
 						}
-						// Rows are matched by key, and a row that an earlier cycle skipped gets a
-						// blank there, so Data[cycle] stays under its column.
+						// Rows are matched by key, and a row gets a blank for each earlier cycle
+						// that lacked its key, so Data[cycle] stays under its column.
 						for (int i = 0; i < array.Count; i++) {
 							DataForDataGrid row = items.FirstOrDefault(x => x.RowHeader == array.ElementAt(i).Key);
 							if (row == null) {
 								DataForDataGrid da = new DataForDataGrid();
 								da.RowHeader = array.ElementAt(i).Key;
-								for (int j = 0; j < cycle; j++) {
-									da.Data.Add("");
-								}
 								items.Add(da);
 								row = da;
 							}
