@@ -21,7 +21,7 @@ namespace BrileTix {
 			return this.IsEnabled;
 		}
 
-		private EventHandler h;
+		private EventHandler _canExecuteChanged;
 
 		public bool IsEnabled {
 			get {
@@ -32,32 +32,32 @@ namespace BrileTix {
 				this._isEnabled = value;
 				// Changing IsEnabled raises CanExecuteChanged every time, even when the value
 				// stays the same, so bound controls query CanExecute again.
-				if (h != null) {
-					h(this, EventArgs.Empty);
+				if (_canExecuteChanged != null) {
+					_canExecuteChanged(this, EventArgs.Empty);
 				}
 			}
 		}
 
 		public event EventHandler CanExecuteChanged {
 			add {
-				EventHandler handler2;
-				EventHandler h = this.h;
+				EventHandler expected;
+				EventHandler current = this._canExecuteChanged;
 				// The handler is swapped in with compare-and-exchange and retried until no other
 				// thread has changed the field in between, so concurrent subscribers are not lost.
 				do {
-					handler2 = h;
-					EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-					h = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.h, handler3, handler2);
-				} while (h != handler2);
+					expected = current;
+					EventHandler combined = (EventHandler)Delegate.Combine(expected, value);
+					current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._canExecuteChanged, combined, expected);
+				} while (current != expected);
 			}
 			remove {
-				EventHandler handler2;
-				EventHandler h = this.h;
+				EventHandler expected;
+				EventHandler current = this._canExecuteChanged;
 				do {
-					handler2 = h;
-					EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-					h = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.h, handler3, handler2);
-				} while (h != handler2);
+					expected = current;
+					EventHandler remaining = (EventHandler)Delegate.Remove(expected, value);
+					current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._canExecuteChanged, remaining, expected);
+				} while (current != expected);
 			}
 		}
 

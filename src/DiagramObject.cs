@@ -69,7 +69,7 @@ namespace BrileTix
         {
             // Looks up the static property on Colors whose name equals Colour; gives null when
             // Colour names no such property or is null.
-            get { return typeof(Colors).GetProperties().Where(x => x.Name == Colour).Select(x => x).FirstOrDefault(); }
+            get { return typeof(Colors).GetProperties().Where(x => x.Name == Colour).FirstOrDefault(); }
             set
             {
                 // Stores only the colour name, so a null value throws here; the event raised is

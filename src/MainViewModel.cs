@@ -254,7 +254,7 @@ namespace BrileTix
 
                 // The grid tile is a square of SnappingDelta units. Nodes are re-snapped before
                 // connector points are refreshed so that arcs follow the moved nodes.
-                _gridSize = new Rect(0, 0, (double)value, (double)value);
+                _gridSize = new Rect(0, 0, value, value);
                 foreach (Place pl in Places)
                 {
                     pl.Resnap(SnappingDelta);
@@ -434,10 +434,9 @@ namespace BrileTix
         {
             // Finds the System.Windows.Media.Colors property with the stored name, or null if no
             // such colour exists.
-            get => (typeof(Colors))
+            get => typeof(Colors)
                     .GetProperties()
                     .Where(x => x.Name == BackGroundColour)
-                    .Select(x => x)
                     .FirstOrDefault();
             set
             {

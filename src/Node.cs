@@ -25,7 +25,7 @@ namespace BrileTix
         /// <summary>
         /// Backing value for IsHighlighted; the public property adds the change notice.
         /// </summary>
-        private bool _isHighlighted { get; set; }
+        private bool _isHighlighted;
         public bool IsHighlighted
         {
             get { return _isHighlighted; }
