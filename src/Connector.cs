@@ -16,7 +16,7 @@ namespace BrileTix
     {
         private PathGeometry  _pathData = new PathGeometry();
         private string _tokenColour;
-        private string _name3;
+        private string _connectorHeading;
         private bool _showToken;
         private Point _inhibitorCenter;
         private Point _endToArrow;
@@ -47,13 +47,13 @@ namespace BrileTix
             }
         }
         [IgnoreDataMember]
-        public string Name3
+        public string ConnectorHeading
         {
-            get { return _name3; }
+            get { return _connectorHeading; }
             set 
             {
-                _name3 = value;
-                OnPropertyChanged("Name3");
+                _connectorHeading = value;
+                OnPropertyChanged("ConnectorHeading");
             }
         }
         [IgnoreDataMember]

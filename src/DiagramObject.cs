@@ -14,7 +14,7 @@ namespace BrileTix
     public abstract class DiagramObject : INotifyPropertyChanged
     {
         private string _name;
-        private string _name2;
+        private string _heading;
         private bool _itemSelected;
         private bool _isNew;
 
@@ -30,18 +30,16 @@ namespace BrileTix
         }
 
         /// <summary>
-        /// Property useful when sudden name deletes are in the queue.
-        /// It holds the old name from which deleted happens
-        /// <para>used only in Undo/Redo Procedures</para>
+        /// The heading shown above the object in the parameters editor, such as "Selected Place".
         /// </summary>
         [IgnoreDataMember]
-        public string Name2
+        public string Heading
         {
-            get { return _name2; }
+            get { return _heading; }
             set
             {
-                _name2 = value;
-                OnPropertyChanged("Name2");
+                _heading = value;
+                OnPropertyChanged("Heading");
             }
         }
         public bool ItemSelected

@@ -58,38 +58,38 @@ namespace BrileTix
                     switch (value)
                     {
                         case Place _:
-                            (value as Place).Name2 = "Selected Place";
+                            (value as Place).Heading = "Selected Place";
                             break;
                         case Transition _:
-                            (value as Transition).Name2 = "Selected Transition";
+                            (value as Transition).Heading = "Selected Transition";
                             break;
                         case Connector _:
                             Connector c = value as Connector;
                             // The multi-edit proxy built by EditSelectedObjects and the
                             // default-settings connector keep their own labels and are not
                             // relabelled as a single selected connector.
-                            if (c.Name2 != "Selected Objects" && c != DefaultObjects)
+                            if (c.Heading != "Selected Objects" && c != DefaultObjects)
                             {
-                                c.Name2 = "Selected Connector";
+                                c.Heading = "Selected Connector";
                                 if (c.Start != null && c.Start is Place)
-                                    c.Start.Name2 = "Input Place";
+                                    c.Start.Heading = "Input Place";
                                 else if (c.Start != null && c.Start is Transition)
-                                    c.Start.Name2 = "Input Transition";
+                                    c.Start.Heading = "Input Transition";
 
                                 if (c.End != null && c.End is Place)
-                                    c.End.Name2 = "Output Place";
+                                    c.End.Heading = "Output Place";
                                 else if (c.End != null && c.End is Transition)
-                                    c.End.Name2 = "Output Transition";
+                                    c.End.Heading = "Output Transition";
                             }
                             else if (c == DefaultObjects)
                             {
                                 // The default connector's Start and End hold the default place and
                                 // transition, so editing it edits the templates used for new
                                 // objects.
-                                c.Name2 = "Default Objects";
-                                c.Name3 = "Default Connector";
-                                c.Start.Name2 = "Default Place";
-                                c.End.Name2 = "Default Transition";
+                                c.Heading = "Default Objects";
+                                c.ConnectorHeading = "Default Connector";
+                                c.Start.Heading = "Default Place";
+                                c.End.Heading = "Default Transition";
                                 // Closed is false only while the default objects are selected.
                                 b = false;
                             }
@@ -128,9 +128,9 @@ namespace BrileTix
         /// </summary>
         public void EditSelectedObjects()
         {
-            Connector c = new Connector { Name2 = "Selected Objects", Name3 = "Selected Connectors" };
-            c.Start = new Place { Name2 = "Selected Places", MultiSelection = true };
-            c.End = new Transition { Name2 = "Selected Transitions" };
+            Connector c = new Connector { Heading = "Selected Objects", ConnectorHeading = "Selected Connectors" };
+            c.Start = new Place { Heading = "Selected Places", MultiSelection = true };
+            c.End = new Transition { Heading = "Selected Transitions" };
             c.PropertyChanged += Connector_PropertyChanged;
             c.Start.PropertyChanged += Place_PropertyChanged;
             c.End.PropertyChanged += Transition_PropertyChanged;
