@@ -368,51 +368,50 @@ namespace BrileTix
             if (Inhibitor)
             {
                 double angle = Math.Atan(k);
-                Point myPoint = new Point();
+                Point center = new Point();
                 // The inhibitor circle's centre lies DeltaHead/2 back from the end point, so the
                 // circle touches the node.
-                double lENGTH = DeltaHead / 2.0; //now is circle only
+                double radius = DeltaHead / 2.0; //now is circle only
                 // Clamped when the last leg is shorter than DeltaHead, so the mark never reaches
                 // past NextMid.
                 if (DeltaHead > (pcol[0] - NextMid).Length)
                 {
-                    Vector yearDiff = pcol[0] - NextMid;
-                    lENGTH = yearDiff.Length / 2.0;
+                    radius = (pcol[0] - NextMid).Length / 2.0;
                 }
                 if (NextMid.X < pcol[0].X)
                 {
                     if (NextMid.Y < pcol[0].Y)
                     {
-                        myPoint = new Point(-lENGTH * Math.Cos(angle) + pcol[0].X, -lENGTH * Math.Sin(angle) + pcol[0].Y);
+                        center = new Point(-radius * Math.Cos(angle) + pcol[0].X, -radius * Math.Sin(angle) + pcol[0].Y);
                     }
                     else if (NextMid.Y > pcol[0].Y)
                     {
-                        myPoint = new Point(-lENGTH * Math.Cos(angle) + pcol[0].X, lENGTH * Math.Sin(angle) + pcol[0].Y);
+                        center = new Point(-radius * Math.Cos(angle) + pcol[0].X, radius * Math.Sin(angle) + pcol[0].Y);
                     }
-                    else { myPoint = new Point(-lENGTH * Math.Cos(angle) + pcol[0].X, lENGTH * Math.Sin(angle) + pcol[0].Y); }
+                    else { center = new Point(-radius * Math.Cos(angle) + pcol[0].X, radius * Math.Sin(angle) + pcol[0].Y); }
                 }
                 else if (NextMid.X > pcol[0].X)
                 {
                     if (NextMid.Y < pcol[0].Y)
                     {
-                        myPoint = new Point(lENGTH * Math.Cos(angle) + pcol[0].X, -lENGTH * Math.Sin(angle) + pcol[0].Y);
+                        center = new Point(radius * Math.Cos(angle) + pcol[0].X, -radius * Math.Sin(angle) + pcol[0].Y);
                     }
                     else if (NextMid.Y > pcol[0].Y)
                     {
-                        myPoint = new Point(lENGTH * Math.Cos(angle) + pcol[0].X, lENGTH * Math.Sin(angle) + pcol[0].Y);
+                        center = new Point(radius * Math.Cos(angle) + pcol[0].X, radius * Math.Sin(angle) + pcol[0].Y);
                     }
-                    else { myPoint = new Point(lENGTH * Math.Cos(angle) + pcol[0].X, lENGTH * Math.Sin(angle) + pcol[0].Y); }
+                    else { center = new Point(radius * Math.Cos(angle) + pcol[0].X, radius * Math.Sin(angle) + pcol[0].Y); }
                 }
                 else if (NextMid.Y < pcol[0].Y)
-                { myPoint = new Point(lENGTH * Math.Cos(angle) + pcol[0].X, -lENGTH * Math.Sin(angle) + pcol[0].Y); }
+                { center = new Point(radius * Math.Cos(angle) + pcol[0].X, -radius * Math.Sin(angle) + pcol[0].Y); }
                 else if (NextMid.Y > pcol[0].Y)
-                { myPoint = new Point(lENGTH * Math.Cos(angle) + pcol[0].X, lENGTH * Math.Sin(angle) + pcol[0].Y); }
-                else { myPoint = new Point(pcol[0].X, pcol[0].Y); }
+                { center = new Point(radius * Math.Cos(angle) + pcol[0].X, radius * Math.Sin(angle) + pcol[0].Y); }
+                else { center = new Point(pcol[0].X, pcol[0].Y); }
 
-                InhibitorCenter = myPoint;
+                InhibitorCenter = center;
                 // The path stops at the circle's far side: centre (10,0) with end point (15,0)
                 // gives EndToArrow (5,0).
-                EndToArrow = myPoint - (pcol[0] - myPoint);
+                EndToArrow = center - (pcol[0] - center);
             }
             else
             {
