@@ -14,7 +14,7 @@ namespace BrileTix {
 	/// </summary>
 	public partial class ResultsWindow : Window {
 		private ObservableCollection<DataForDataGrid> items = new ObservableCollection<DataForDataGrid>();
-		private ObservableCollection<Place> placeS = new ObservableCollection<Place>();
+		private ObservableCollection<Place> netPlaces = new ObservableCollection<Place>();
 		private int identificator;
 
 		/// <summary>
@@ -26,7 +26,7 @@ namespace BrileTix {
 			ObservableCollection<Transition> tran, List<string> headerR, string typeOfCycle) {
 
 			InitializeComponent();
-			placeS = places;
+			netPlaces = places;
 			identificator = id;
 			// Rows are added to the bound collection, so each one added after this point shows up
 			// in the grid straight away.
@@ -229,8 +229,8 @@ namespace BrileTix {
 				// No places selected and all places selected are treated the same way: each full
 				// marking keeps its own row.
 				int placeSelectedCount = 0;
-				foreach (Place i in places) {
-					if (i.ItemSelected) {
+				foreach (Place p in places) {
+					if (p.ItemSelected) {
 						placeSelectedCount++;
 					}
 				}
@@ -276,16 +276,11 @@ namespace BrileTix {
 						// probabilities added. For example, with places 0 and 2 selected, [1,0,2]
 						// and [1,5,2] both get the key "1#2#".
 						Dictionary<string, double> array = new Dictionary<string, double>();
-						List<uint[]> currentMark = new List<uint[]>();
 						for (int i = 0; i < numM; i++) {
 							string key = "";
-							uint[] mark = new uint[placeSelectedCount];
-							int indexOfM = 0;
 							for (int j = 0; j < places.Count; j++) {
 								if (places[j].ItemSelected) {
 									key += R[cycle][i][j].ToString() + "#";
-									mark[indexOfM] = R[cycle][i][j];
-									indexOfM++;
 								}
 							}
 							if (array.ContainsKey(key)) {
@@ -293,7 +288,6 @@ namespace BrileTix {
 							}
 							else {
 								array[key] = arrayR[cycle][i];
-								currentMark.Add(mark);
 							}
 						}
 						// Rows are matched by key, and a row gets a blank for each earlier cycle
@@ -347,8 +341,8 @@ namespace BrileTix {
 					double[] ni = new double[places.Count];
 					double sum = 0.0;
 					int placeSelectedCount = 0;
-					foreach (Place i in places) {
-						if (i.ItemSelected) {
+					foreach (Place p in places) {
+						if (p.ItemSelected) {
 							placeSelectedCount++;
 						}
 					}
@@ -406,8 +400,8 @@ namespace BrileTix {
 					dtg.Columns.Add(textCol);
 					int numM = arrayR[cycle].Length;
 					int placeSelectedCount = 0;
-					foreach (Place i in places) {
-						if (i.ItemSelected) {
+					foreach (Place p in places) {
+						if (p.ItemSelected) {
 							placeSelectedCount++;
 						}
 					}
@@ -415,8 +409,7 @@ namespace BrileTix {
 					// as 0·log2 0 is taken as 0.
 					double u = 0.0;
 					if (placeSelectedCount == 0 || placeSelectedCount == places.Count) {
-						foreach (double pi in arrayR[cycle]) {
-							double p = pi;
+						foreach (double p in arrayR[cycle]) {
 							if (p > 0) {
 								u += p * Math.Log(p, 2);
 							}
@@ -452,8 +445,8 @@ namespace BrileTix {
 					items[0].Data.Add(Math.Round((-u), 5).ToString());
 					// The maximum entropy is log2 of the number of markings. With one marking it
 					// is 0, so the uncertainty divides by zero.
-					items[1].Data.Add(Math.Round(Math.Log((double)numM, 2), 5).ToString());
-					items[2].Data.Add(Math.Round(-u / Math.Log((double)numM, 2), 5).ToString());
+					items[1].Data.Add(Math.Round(Math.Log(numM, 2), 5).ToString());
+					items[2].Data.Add(Math.Round(-u / Math.Log(numM, 2), 5).ToString());
 				}
 			}
 			else if (id == 13) {
@@ -480,8 +473,8 @@ namespace BrileTix {
 					double[] ni = new double[places.Count];
 					double sum = 0.0;
 					int placeSelectedCount = 0;
-					foreach (Place i in places) {
-						if (i.ItemSelected) {
+					foreach (Place p in places) {
+						if (p.ItemSelected) {
 							placeSelectedCount++;
 						}
 					}
@@ -514,8 +507,8 @@ namespace BrileTix {
 						items.Add(new DataForDataGrid { RowHeader = "Fainess" });
 					}
 					items[0].Data.Add(Math.Round((-f), 5).ToString());
-					items[1].Data.Add(Math.Round(Math.Log((double)placeSelectedCount, 2), 5).ToString());
-					items[2].Data.Add(Math.Round(-f / Math.Log((double)placeSelectedCount, 2), 5).ToString());
+					items[1].Data.Add(Math.Round(Math.Log(placeSelectedCount, 2), 5).ToString());
+					items[2].Data.Add(Math.Round(-f / Math.Log(placeSelectedCount, 2), 5).ToString());
 				}
 			}
 		}
@@ -540,15 +533,15 @@ namespace BrileTix {
 			if (identificator == 3 || identificator == 4) {
 				for (int i = 0; i < item.Data.Count; i++) {
 					if (item.Data[i] == "ω") {
-						placeS[i].ActTokens = UInt32.MaxValue;
+						netPlaces[i].ActTokens = UInt32.MaxValue;
 					}
 					else {
-						placeS[i].ActTokens = Convert.ToUInt32(item.Data[i]);
+						netPlaces[i].ActTokens = Convert.ToUInt32(item.Data[i]);
 					}
 				}
 			}
 			else if (identificator == 11) {
-				foreach (Place p in placeS) {
+				foreach (Place p in netPlaces) {
 					if (p.Name == item.RowHeader) {
 						p.ItemSelected = true;
 					}
