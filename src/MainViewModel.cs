@@ -53,7 +53,7 @@ namespace BrileTix
                     tr.IsHighlighted = false;
                 }
                 {
-                    bool b = true;
+                    bool closed = true;
                     _selectedObject = value;
                     switch (value)
                     {
@@ -91,14 +91,14 @@ namespace BrileTix
                                 c.Start.Heading = "Default Place";
                                 c.End.Heading = "Default Transition";
                                 // Closed is false only while the default objects are selected.
-                                b = false;
+                                closed = false;
                             }
                             // The multiplicity shown depends on which connector is selected.
                             OnPropertyChanged(nameof(MaxMultiThickness));
                             break;
                     }
                     OnPropertyChanged(nameof(SelectedObject));
-                    Closed = b;
+                    Closed = closed;
                     if (value is Connector con)
                     {
                         if (con.Start != null) con.Start.IsHighlighted = true;
@@ -483,38 +483,38 @@ namespace BrileTix
             }
         }
 
-        private uint _steps;
+        private uint _simSteps;
 
         public uint SimSteps
         {
-            get => _steps;
+            get => _simSteps;
             set
             {
-                _steps = value;
+                _simSteps = value;
                 OnPropertyChanged(nameof(SimSteps));
             }
         }
 
-        private int _step;
+        private int _simStep;
 
         public int SimStep
         {
-            get => _step;
+            get => _simStep;
             set
             {
-                _step = value;
+                _simStep = value;
                 OnPropertyChanged(nameof(SimStep));
             }
         }
 
-        private double _stepD;
+        private double _simStepD;
 
         public double SimStepD
         {
-            get => _stepD;
+            get => _simStepD;
             set
             {
-                _stepD = value;
+                _simStepD = value;
                 OnPropertyChanged(nameof(SimStepD));
             }
         }
@@ -531,14 +531,14 @@ namespace BrileTix
             }
         }
 
-        private uint _sTime;
+        private uint _simTime;
 
         public uint SimTime
         {
-            get => _sTime;
+            get => _simTime;
             set
             {
-                _sTime = value;
+                _simTime = value;
                 OnPropertyChanged(nameof(SimTime));
             }
         }
@@ -634,9 +634,9 @@ namespace BrileTix
                 {
                     // Records whether this connector held the maximum before the change, so
                     // lowering it forces RefreshThickness to rescan for the new maximum.
-                    bool r = c.Multi == _maxMulti;
+                    bool heldMaximum = c.Multi == _maxMulti;
                     c.Multi = value;
-                    RefreshThickness(r, value);
+                    RefreshThickness(heldMaximum, value);
                 }
                 else
                 {
@@ -661,15 +661,15 @@ namespace BrileTix
         [IgnoreDataMember]
         public string PathToTheFile
         {
-            get => _oneFileName;
+            get => _pathToTheFile;
             set
             {
-                _oneFileName = value;
+                _pathToTheFile = value;
                 OnPropertyChanged(nameof(PathToTheFile));
             }
         }
 
-        private string _oneFileName;
+        private string _pathToTheFile;
 
         public MainViewModel()
         {
@@ -1088,7 +1088,7 @@ namespace BrileTix
         public void CreateNewTransition()
         {
             Transition d = DefaultObjects.End as Transition;
-            Transition p = new Transition
+            Transition t = new Transition
             {
                 Name = d.Name + (Transitions.Count + 1),
                 IsNew = true,
@@ -1098,8 +1098,8 @@ namespace BrileTix
                 Lambda = d.Lambda,
                 Colour = d.Colour
             };
-            Transitions.Add(p);
-            SelectedObject = p;
+            Transitions.Add(t);
+            SelectedObject = t;
         }
 
         private bool _creatingNewConnector;
@@ -1183,7 +1183,7 @@ namespace BrileTix
         /// <summary>
         /// Selects nodes only, for example to move them; connectors stay unselected.
         /// </summary>
-        public void SelectAllA()
+        public void SelectAllNodes()
         {
             foreach (Place pl in Places)
             {

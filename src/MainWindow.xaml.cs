@@ -149,7 +149,7 @@ namespace BrileTix {
 		}
 
 		private void SelectNodes_Click(object sender, RoutedEventArgs e) {
-			vm.SelectAllA();
+			vm.SelectAllNodes();
 		}
 
 		private void Deselect_Click(object sender, RoutedEventArgs e) {
